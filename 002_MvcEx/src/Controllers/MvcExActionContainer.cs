@@ -170,10 +170,9 @@ namespace MvcEx.Controllers
         }
 
         /// <summary>
-        /// A dictionary keyed by request value name; assigning here replaces the parent's value
-        /// source for later binding.
+        /// The parent's source of request values; assigning here replaces it for later binding.
         /// </summary>
-        public IDictionary<string, ValueProviderResult> ValueProvider
+        public IValueProvider ValueProvider
         {
             get
             {

@@ -88,6 +88,11 @@ namespace MvcEx.Controllers
             
         }
 
+        public System.Web.SessionState.SessionStateBehavior GetControllerSessionBehavior(System.Web.Routing.RequestContext requestContext, string controllerName)
+        {
+            return System.Web.SessionState.SessionStateBehavior.Default;
+        }
+
         #endregion
     }
 }

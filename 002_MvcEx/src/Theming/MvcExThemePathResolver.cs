@@ -40,9 +40,9 @@ namespace MvcEx.Theming
                 return themeFilePath;
             }
             // The remainder is the subpath inside that theme, for example "themes\default\shop"
-            // gives "shop".
+            // gives "shop"; both separators are trimmed, so it never stays rooted.
             string moduleName = currentDirectory.FullName.Replace(parentDirectory.FullName, "");
-            moduleName = moduleName.Trim('\\');
+            moduleName = moduleName.Trim('\\', '/');
 
             string searchpath = Path.Combine(moduleName, filename);
 
@@ -75,8 +75,8 @@ namespace MvcEx.Theming
         public static string TidyLinkedResourcePath(HttpContextBase context, string relativePath)
         {
             // ApplicationPath is "/" at the site root, and otherwise a path without a trailing
-            // slash such as "/app".
-            relativePath = relativePath.TrimStart('/', '\\');
+            // slash such as "/app". A leading "~" goes too, as it does in "~/themes/default/x.css".
+            relativePath = relativePath.TrimStart('~', '/', '\\');
             relativePath = relativePath.Replace('\\', '/');
 
             if (context.Request.ApplicationPath == "/")

@@ -33,12 +33,12 @@ namespace MvcEx.Views
         // Partials fall back to the shared folder; full views do not.
         file = LocateFile(controllerContext, fileName, "shared");
       }
-      return new ViewEngineResult(new WebFormView(file), this);
+      return new ViewEngineResult(new WebFormView(controllerContext, file), this);
     }
 
     public ViewEngineResult FindView(ControllerContext controllerContext, string viewName, string masterName, bool useCache)
     {
-      return new ViewEngineResult(new WebFormView(
+      return new ViewEngineResult(new WebFormView(controllerContext,
           LocateFile(controllerContext, viewName + ".aspx", (string)controllerContext.RouteData.Values["controller"]),
          masterName), this);
     }

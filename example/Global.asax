@@ -1,0 +1,1 @@
+<%@ Application Inherits="MvcEx.Example.ExampleApplication" Language="C#" %>
