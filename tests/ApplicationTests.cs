@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Web.Mvc;
-using System.Web.Routing;
 using MvcEx.Configuration;
 using MvcEx.Theming;
 using Xunit;
@@ -40,10 +39,8 @@ namespace MvcEx.Tests
     {
       using (var site = new TestSite())
       {
-        site.Module("one", "MvcEx.Tests");
-        site.Configuration("a", "blue", "one");
-        var application = MvcExApplication.Create(site.Root);
-        var requestContext = new RequestContext(site.ControllerContext("home").HttpContext, new RouteData());
+        var application = site.CreateApplication();
+        var requestContext = site.ControllerContext("home").RequestContext;
         var before = application.ControllerFactory.CreateController(requestContext, "home").GetType();
         Assert.Equal(before, application.ControllerFactory.CreateController(requestContext, "home").GetType());
 
@@ -67,7 +64,7 @@ namespace MvcEx.Tests
         site.Configuration("a", "blue", "one");
         site.Configuration("b", "green", "two");
         var context = site.ControllerContext("home");
-        var requestContext = new RequestContext(context.HttpContext, context.RouteData);
+        var requestContext = context.RequestContext;
 
         var application = MvcExApplication.Create(site.Root);
 

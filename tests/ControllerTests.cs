@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Web.Mvc;
-using System.Web.Routing;
 using MvcEx.Controllers;
 using MvcEx.StructureMap;
 using Xunit;
@@ -10,13 +9,6 @@ namespace MvcEx.Tests
 {
   public class ControllerTests
   {
-    private static IMvcExApplication CreateApplication(TestSite site)
-    {
-      site.Module("one", "MvcEx.Tests");
-      site.Configuration("a", "blue", "one");
-      return MvcExApplication.Create(site.Root);
-    }
-
     private static MvcExController CreateController(IMvcExApplication application, ControllerContext context)
     {
       var controller = (MvcExController)application.ControllerFactory.CreateController(context.RequestContext, (string)context.RouteData.Values["controller"]);
@@ -29,7 +21,7 @@ namespace MvcEx.Tests
     {
       using (var site = new TestSite())
       {
-        var application = CreateApplication(site);
+        var application = site.CreateApplication();
         application.ControllerFactory.SetIocContainer(new MvcExStructureMapContainer());
         var controller = CreateController(application, site.ControllerContext("home"));
         var descriptor = new ReflectedControllerDescriptor(controller.GetType());
@@ -50,7 +42,7 @@ namespace MvcEx.Tests
     {
       using (var site = new TestSite())
       {
-        var factory = CreateApplication(site).ControllerFactory;
+        var factory = site.CreateApplication().ControllerFactory;
         var context = site.ControllerContext("home");
 
         Assert.Null(factory.CreateController(context.RequestContext, "favicon.ico"));
@@ -65,7 +57,7 @@ namespace MvcEx.Tests
     {
       using (var site = new TestSite())
       {
-        var controller = CreateController(CreateApplication(site), site.ControllerContext("results"));
+        var controller = CreateController(site.CreateApplication(), site.ControllerContext("results"));
         Func<string, object[], ActionResult> call = (name, args) => (ActionResult)controller.GetType().GetMethod(name).Invoke(controller, args);
 
         var view = (ViewResult)call("Show", new object[] { "x" });

@@ -44,6 +44,16 @@ namespace MvcEx.Tests
       Write("configurations/" + id + ".xml", "<Configuration id=\"" + id + "\" theme=\"" + theme + "\"><Modules>" + items + "</Modules></Configuration>");
     }
 
+    /// <summary>
+    /// Creates the application over a module "one" that names this test assembly, in configuration "a".
+    /// </summary>
+    public IMvcExApplication CreateApplication()
+    {
+      Module("one", "MvcEx.Tests");
+      Configuration("a", "blue", "one");
+      return MvcExApplication.Create(Root);
+    }
+
     public ControllerContext ControllerContext(string controller, string applicationPath = "/")
     {
       var routeData = new RouteData();

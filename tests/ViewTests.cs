@@ -105,9 +105,7 @@ namespace MvcEx.Tests
     {
       using (var site = new TestSite())
       {
-        site.Module("one", "MvcEx.Tests");
-        site.Configuration("a", "blue", "one");
-        var application = MvcExApplication.Create(site.Root);
+        var application = site.CreateApplication();
         ViewEngines.Engines.Insert(0, new ModelWritingViewEngine());
         var context = site.ControllerContext("home");
         context.Controller = (MvcExController)application.ControllerFactory.CreateController(context.RequestContext, "home");
