@@ -60,6 +60,7 @@ namespace MvcEx.Tests
       return RedirectToAction("Show", new { id = id });
     }
 
+    [ActionName("json")]
     public ActionResult Data(string id)
     {
       return Json(id);

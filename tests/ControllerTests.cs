@@ -31,6 +31,10 @@ namespace MvcEx.Tests
         Assert.IsType<ViewResult>(result);
         Assert.Equal("Hello, Ann", controller.ViewData["Greeting"]);
         Assert.NotNull(descriptor.FindAction(controller.ControllerContext, "Ping"));
+        // ActionName("json") is copied through its constructor argument.
+        Assert.NotNull(descriptor.FindAction(controller.ControllerContext, "json"));
+        // Both containers inherit ToString; the controller defines it once.
+        Assert.NotNull(descriptor.FindAction(controller.ControllerContext, "ToString"));
         // AcceptVerbs(Post) is copied, so a GET request finds no Save action.
         Assert.NotNull(controller.GetType().GetMethod("Save"));
         Assert.Null(descriptor.FindAction(controller.ControllerContext, "Save"));
@@ -71,6 +75,9 @@ namespace MvcEx.Tests
         Assert.Equal("Show", redirect.RouteValues["action"]);
         Assert.Equal("x", redirect.RouteValues["id"]);
         Assert.Equal("x", ((JsonResult)call("Data", new object[] { "x" })).Data);
+        // Inherited methods act on the container, and keep their own return types.
+        Assert.Equal(typeof(SharedActions).FullName, controller.GetType().GetMethod("ToString").Invoke(controller, null));
+        Assert.IsType<int>(controller.GetType().GetMethod("GetHashCode").Invoke(controller, null));
       }
     }
   }

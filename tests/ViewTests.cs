@@ -63,6 +63,8 @@ namespace MvcEx.Tests
         Assert.Equal("~/site/one/views/home/about.aspx", ((WebFormView)engine.FindView(context, "about", null, false).View).ViewPath);
         Assert.Equal("~/site/one/views/shared/menu.ascx", ((WebFormView)engine.FindPartialView(context, "menu", false).View).ViewPath);
         Assert.Equal("~/site/one/views/home/card.ascx", ((WebFormView)engine.FindPartialView(context, "card", false).View).ViewPath);
+        Assert.Null(engine.FindView(context, "missing", null, false).View);
+        Assert.Null(engine.FindPartialView(context, "missing", false).View);
       }
     }
 

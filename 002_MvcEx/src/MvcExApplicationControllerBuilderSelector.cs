@@ -24,13 +24,19 @@ namespace MvcEx
         {
             MvcExConfiguration configuration = mApplication.GetActiveConfiguration();
             IMvcExControllerBuilder builder = null;
-            // Builders are cached by configuration id; the dictionary has no lock, so concurrent
-            // requests can build the same builder twice.
-            if (!mBuilderCache.TryGetValue(configuration.Id, out builder))
+            // With no active configuration there is no builder.
+            if (configuration == null)
+                return null;
+            // Builders are cached by configuration id, under a lock on the cache, which concurrent
+            // requests and reloads share.
+            lock (mBuilderCache)
             {
-                MvcExControllerBuilderConfiguration builderConfig = MvcExControllerBuilderConfigurationFactory.CreateBuilderConfigurationFromApplication(mApplication, configuration);
-                builder = new MvcExControllerBuilder(builderConfig);
-                mBuilderCache[configuration.Id] = builder;
+                if (!mBuilderCache.TryGetValue(configuration.Id, out builder))
+                {
+                    MvcExControllerBuilderConfiguration builderConfig = MvcExControllerBuilderConfigurationFactory.CreateBuilderConfigurationFromApplication(mApplication, configuration);
+                    builder = new MvcExControllerBuilder(builderConfig);
+                    mBuilderCache[configuration.Id] = builder;
+                }
             }
 
             return builder;
@@ -42,7 +48,8 @@ namespace MvcEx
         /// </summary>
         private void mApplication_ConfigurationChanged(object sender, EventArgs e)
         {
-            mBuilderCache.Clear();
+            lock (mBuilderCache)
+                mBuilderCache.Clear();
         }
     }
 }

@@ -67,8 +67,8 @@ namespace MvcEx.Controllers
     }
 
     /// <summary>
-    /// Built types are cached by controller name plus base type. This is a plain dictionary with no
-    /// locking.
+    /// Built types are cached by controller name plus base type; lookups and builds take a lock on
+    /// the dictionary, as concurrent requests share it.
     /// </summary>
     private Dictionary<string, Type> mControllerTypes = new Dictionary<string, Type>();
 
@@ -83,12 +83,15 @@ namespace MvcEx.Controllers
       // "MvcEx.Controllers.MvcExController" give "HomeMvcEx.Controllers.MvcExController".
       string key = String.Format("{0}{1}", controllerName, baseControllerType.FullName);
       Type type = null;
-      if (!mControllerTypes.TryGetValue(key, out type))
+      lock (mControllerTypes)
       {
-        // A null result, meaning no containers were found, is cached as well. Later lookups then
-        // return null without scanning the assemblies again.
-        type = CreateType(controllerName, baseControllerType);
-        mControllerTypes[key] = type;
+        if (!mControllerTypes.TryGetValue(key, out type))
+        {
+          // A null result, meaning no containers were found, is cached as well. Later lookups then
+          // return null without scanning the assemblies again.
+          type = CreateType(controllerName, baseControllerType);
+          mControllerTypes[key] = type;
+        }
       }
       return type;
     }
@@ -110,7 +113,10 @@ namespace MvcEx.Controllers
       // module.
       if (actionContainers.Length == 0)
         return null;
-      actionContainers.Reverse();
+      // The container found last is taken first, and a signature defined already (such as the
+      // inherited ToString of a second container) is not defined again.
+      actionContainers = actionContainers.Reverse().ToArray();
+      HashSet<string> definedMethods = new HashSet<string>();
       foreach (Type actionContainer in actionContainers)
       {
         // Inherited public methods are included too, and each one becomes an action.
@@ -118,7 +124,8 @@ namespace MvcEx.Controllers
 
         foreach (MethodInfo method in methods)
         {
-          CreateMethodOnDynamicController(controllerType, method);
+          if (definedMethods.Add(method.ToString()))
+            CreateMethodOnDynamicController(controllerType, method);
         }
       }
       return controllerType.CreateType();
@@ -152,12 +159,13 @@ namespace MvcEx.Controllers
       {
         methodParameterTypes.Add(parameter.ParameterType);
       }
-      // The container is built through its public constructor with the fewest parameters. Single
-      // throws if the type has no public constructor.
-      var controllerCtors = methodInfo.DeclaringType.GetConstructors().OrderBy(x => x.GetParameters().Length).Take(1).Single();
+      // The container the method was found on, not the type that declares an inherited method, is
+      // built through its public constructor with the fewest parameters. Single throws if the type
+      // has no public constructor.
+      var controllerCtors = methodInfo.ReflectedType.GetConstructors().OrderBy(x => x.GetParameters().Length).Take(1).Single();
       var registerContainerMI = typeof(MvcExController).GetMethod("RegisterContainer", BindingFlags.Instance | BindingFlags.Public);
       MethodBuilder methodBuilder = controllerType.DefineMethod(methodInfo.Name, MethodAttributes.Public, CallingConventions.HasThis,
-        typeof(ActionResult), methodParameterTypes.ToArray());
+        methodInfo.ReturnType, methodParameterTypes.ToArray());
       //copy method parameters names for auto binding
       for (int i = 1; i <= methodParameters.Length; i++)
       {
@@ -227,7 +235,7 @@ namespace MvcEx.Controllers
         }
         else
         {
-          newAttrBuilder = CopyDefaultAttributeByPropertyMapping(attr, attrType);
+          newAttrBuilder = CopyDefaultAttributeByPropertyMapping(methodInfo, attr, attrType);
         }
         methodBuilder.SetCustomAttribute(newAttrBuilder);
       }
@@ -254,12 +262,20 @@ namespace MvcEx.Controllers
     }
 
     /// <summary>
-    /// Rebuilds the attribute through its parameterless constructor and then sets every public
-    /// writable property. This throws if the attribute has no such constructor.
+    /// Rebuilds the attribute through its parameterless constructor, or else through the constructor
+    /// and arguments it was declared with, and then sets every public writable property.
     /// </summary>
-    private CustomAttributeBuilder CopyDefaultAttributeByPropertyMapping(object attribute, Type attributeType)
+    private CustomAttributeBuilder CopyDefaultAttributeByPropertyMapping(MethodInfo methodInfo, object attribute, Type attributeType)
     {
       CustomAttributeBuilder attrBuilder = null;
+      ConstructorInfo ctor = attributeType.GetConstructor(Type.EmptyTypes);
+      object[] ctorArgs = new object[] { };
+      if (ctor == null)
+      {
+        CustomAttributeData declared = CustomAttributeData.GetCustomAttributes(methodInfo).First(x => x.Constructor.DeclaringType == attributeType);
+        ctor = declared.Constructor;
+        ctorArgs = declared.ConstructorArguments.Select(x => x.Value).ToArray();
+      }
       var properties = attribute.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public).Where(x => x.CanWrite).ToArray();
       object[] values = new object[properties.Length];
       for (int i = 0; i < values.Length; i++)
@@ -267,8 +283,7 @@ namespace MvcEx.Controllers
         PropertyInfo p = properties[i];
         values[i] = p.GetValue(attribute, null);
       }
-      attrBuilder = new CustomAttributeBuilder(attributeType.GetConstructor(Type.EmptyTypes),
-        new object[] { }, properties, values);
+      attrBuilder = new CustomAttributeBuilder(ctor, ctorArgs, properties, values);
       return attrBuilder;
     }
 

@@ -20,12 +20,12 @@ namespace MvcEx.Theming
                 var httpContext = new HttpContextWrapper(Context);
 
                 // The resolver returns a path without a leading "~/" when the theme file is found
-                // and the original path when not, so an original "~/..." path would become
-                // "~/~/..." here.
-                this.MasterPageFile = string.Format("~/{0}", MvcExThemePathResolver.ResolveThemeFileLocation(MvcExThemeSystem.ThemeSelector.GetActiveTheme(),
-                                                                                                             Configuration.MvcExConstants.THEME_DIRECTORY,
-                                                                                                             httpContext, 
-                                                                                                             masterFile));
+                // and the original path when not, which is then kept as it is.
+                string themedMasterFile = MvcExThemePathResolver.ResolveThemeFileLocation(MvcExThemeSystem.ThemeSelector.GetActiveTheme(),
+                                                                                          Configuration.MvcExConstants.THEME_DIRECTORY,
+                                                                                          httpContext,
+                                                                                          masterFile);
+                this.MasterPageFile = themedMasterFile == masterFile ? masterFile : string.Format("~/{0}", themedMasterFile);
             }
             // The master page file may only be changed before the base PreInit step runs.
             base.OnPreInit(e);

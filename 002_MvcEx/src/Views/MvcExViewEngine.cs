@@ -33,14 +33,18 @@ namespace MvcEx.Views
         // Partials fall back to the shared folder; full views do not.
         file = LocateFile(controllerContext, fileName, "shared");
       }
+      if (String.IsNullOrEmpty(file))
+        return new ViewEngineResult(new[] { fileName });
       return new ViewEngineResult(new WebFormView(controllerContext, file), this);
     }
 
     public ViewEngineResult FindView(ControllerContext controllerContext, string viewName, string masterName, bool useCache)
     {
-      return new ViewEngineResult(new WebFormView(controllerContext,
-          LocateFile(controllerContext, viewName + ".aspx", (string)controllerContext.RouteData.Values["controller"]),
-         masterName), this);
+      string file = LocateFile(controllerContext, viewName + ".aspx", (string)controllerContext.RouteData.Values["controller"]);
+      // With no module holding the view, the result is not found and other engines are asked.
+      if (String.IsNullOrEmpty(file))
+        return new ViewEngineResult(new[] { viewName + ".aspx" });
+      return new ViewEngineResult(new WebFormView(controllerContext, file, masterName), this);
     }
 
     private string LocateFile(ControllerContext controllerContext, string fileName, string folder)
@@ -58,8 +62,7 @@ namespace MvcEx.Views
           return file;
         }
       }
-      // Returns null when no module has the file, and callers still build a WebFormView from that
-      // null path.
+      // Returns null when no module has the file.
       return null;
     }
 
