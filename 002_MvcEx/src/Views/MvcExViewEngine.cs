@@ -40,10 +40,11 @@ namespace MvcEx.Views
 
     public ViewEngineResult FindView(ControllerContext controllerContext, string viewName, string masterName, bool useCache)
     {
-      string file = LocateFile(controllerContext, viewName + ".aspx", (string)controllerContext.RouteData.Values["controller"]);
+      string fileName = viewName + ".aspx";
+      string file = LocateFile(controllerContext, fileName, (string)controllerContext.RouteData.Values["controller"]);
       // With no module holding the view, the result is not found and other engines are asked.
       if (String.IsNullOrEmpty(file))
-        return new ViewEngineResult(new[] { viewName + ".aspx" });
+        return new ViewEngineResult(new[] { fileName });
       return new ViewEngineResult(new WebFormView(controllerContext, file, masterName), this);
     }
 
