@@ -43,12 +43,9 @@ namespace MvcEx.Controllers
     /// </summary>
     private static int GetBuilderIndex()
     {
-      int result;
       lock (sCurrentIndexLock)
       {
-        result = sCurrentIndex;
-        sCurrentIndex++;
-        return result;
+        return sCurrentIndex++;
       }
     }
 
@@ -143,7 +140,7 @@ namespace MvcEx.Controllers
       ilGenerator.Emit(OpCodes.Ldarg, 1);
       ilGenerator.Emit(OpCodes.Call, baseCtor);
       ilGenerator.Emit(OpCodes.Ret);
-      var dynamicDefaultCtor = controllerType.DefineDefaultConstructor(MethodAttributes.Public);
+      controllerType.DefineDefaultConstructor(MethodAttributes.Public);
     }
 
     /// <summary>
@@ -162,7 +159,7 @@ namespace MvcEx.Controllers
       // The container the method was found on, not the type that declares an inherited method, is
       // built through its public constructor with the fewest parameters. Single throws if the type
       // has no public constructor.
-      var controllerCtors = methodInfo.ReflectedType.GetConstructors().OrderBy(x => x.GetParameters().Length).Take(1).Single();
+      var containerCtor = methodInfo.ReflectedType.GetConstructors().OrderBy(x => x.GetParameters().Length).Take(1).Single();
       var registerContainerMI = typeof(MvcExController).GetMethod("RegisterContainer", BindingFlags.Instance | BindingFlags.Public);
       MethodBuilder methodBuilder = controllerType.DefineMethod(methodInfo.Name, MethodAttributes.Public, CallingConventions.HasThis,
         methodInfo.ReturnType, methodParameterTypes.ToArray());
@@ -174,20 +171,19 @@ namespace MvcEx.Controllers
       //copy attributed for correct processing by the pipeline, for example http methods
       CopyActionMethodAttributes(methodInfo, methodBuilder);
       ILGenerator ilGenerator = methodBuilder.GetILGenerator();
-      var ctorLocalLocal = ilGenerator.DeclareLocal(typeof(MvcExActionContainer));
+      var containerLocal = ilGenerator.DeclareLocal(typeof(MvcExActionContainer));
       List<LocalBuilder> requiredLocals = new List<LocalBuilder>();
       LocalBuilder typeToResolveLocal = ilGenerator.DeclareLocal(typeof(Type));
       // For each constructor parameter, the emitted code resolves the parameter's type by its
       // assembly-qualified name at call time. It then passes the result of ResolveType to the
       // constructor.
-      foreach (var param in controllerCtors.GetParameters())
+      foreach (var param in containerCtor.GetParameters())
       {
         var paramlocal = ilGenerator.DeclareLocal(param.ParameterType);
         var resolveTypeMethod = typeof(MvcExController).GetMethod("ResolveType", BindingFlags.Instance | BindingFlags.NonPublic);
-        var debugMethod = typeof(MvcExController).GetMethod("DebugMethod", BindingFlags.Instance | BindingFlags.NonPublic);
-        var toeType = typeof(Type).GetMethod("GetType", BindingFlags.Static | BindingFlags.Public, null, new Type[] { typeof(string) }, null);
+        var getTypeMethod = typeof(Type).GetMethod("GetType", BindingFlags.Static | BindingFlags.Public, null, new Type[] { typeof(string) }, null);
         ilGenerator.Emit(OpCodes.Ldstr, param.ParameterType.AssemblyQualifiedName);
-        ilGenerator.Emit(OpCodes.Call, toeType);
+        ilGenerator.Emit(OpCodes.Call, getTypeMethod);
         ilGenerator.Emit(OpCodes.Stloc, typeToResolveLocal.LocalIndex);
         ilGenerator.Emit(OpCodes.Ldarg_0);
         ilGenerator.Emit(OpCodes.Ldloc, typeToResolveLocal.LocalIndex);
@@ -198,13 +194,13 @@ namespace MvcEx.Controllers
       //little bit dirty but fast)
       foreach (var loc in requiredLocals)
         ilGenerator.Emit(OpCodes.Ldloc, loc.LocalIndex);
-      ilGenerator.Emit(OpCodes.Newobj, controllerCtors);
-      ilGenerator.Emit(OpCodes.Stloc, ctorLocalLocal);
+      ilGenerator.Emit(OpCodes.Newobj, containerCtor);
+      ilGenerator.Emit(OpCodes.Stloc, containerLocal);
       ilGenerator.Emit(OpCodes.Ldarg_0); //load this
-      ilGenerator.Emit(OpCodes.Ldloc, ctorLocalLocal.LocalIndex);
+      ilGenerator.Emit(OpCodes.Ldloc, containerLocal.LocalIndex);
       // The container is registered with the controller before its action method runs.
       ilGenerator.Emit(OpCodes.Callvirt, registerContainerMI);
-      ilGenerator.Emit(OpCodes.Ldloc, ctorLocalLocal.LocalIndex);
+      ilGenerator.Emit(OpCodes.Ldloc, containerLocal.LocalIndex);
       for (int i = 0; i < methodParameterTypes.Count; i++)
       {
         // Argument 0 is the controller itself, so the action arguments start at 1.
@@ -243,22 +239,18 @@ namespace MvcEx.Controllers
 
     private CustomAttributeBuilder CopyValidateInputAttribute(object attribute, Type attributeType)
     {
-      CustomAttributeBuilder attrBuilder = null;
       var ctor = attributeType.GetConstructor(new Type[] { typeof(bool) });
       var validate = attribute as ValidateInputAttribute;
       bool enable = validate.EnableValidation;
-      attrBuilder = new CustomAttributeBuilder(ctor, new object[] { enable });
-      return attrBuilder;
+      return new CustomAttributeBuilder(ctor, new object[] { enable });
     }
 
     private CustomAttributeBuilder CopyAcceptVerbsAttribute(object attribute, Type attributeType)
     {
-      CustomAttributeBuilder attrBuilder = null;
       var ctor = attributeType.GetConstructor(new Type[] { typeof(string[]) });
       var acceptVerbs = attribute as AcceptVerbsAttribute;
       string[] values = acceptVerbs.Verbs.ToArray();
-      attrBuilder = new CustomAttributeBuilder(ctor, new object[] { values });
-      return attrBuilder;
+      return new CustomAttributeBuilder(ctor, new object[] { values });
     }
 
     /// <summary>
@@ -267,7 +259,6 @@ namespace MvcEx.Controllers
     /// </summary>
     private CustomAttributeBuilder CopyDefaultAttributeByPropertyMapping(MethodInfo methodInfo, object attribute, Type attributeType)
     {
-      CustomAttributeBuilder attrBuilder = null;
       ConstructorInfo ctor = attributeType.GetConstructor(Type.EmptyTypes);
       object[] ctorArgs = new object[] { };
       if (ctor == null)
@@ -283,8 +274,7 @@ namespace MvcEx.Controllers
         PropertyInfo p = properties[i];
         values[i] = p.GetValue(attribute, null);
       }
-      attrBuilder = new CustomAttributeBuilder(ctor, ctorArgs, properties, values);
-      return attrBuilder;
+      return new CustomAttributeBuilder(ctor, ctorArgs, properties, values);
     }
 
     /// <summary>
