@@ -20,7 +20,7 @@ namespace MvcEx.Theming
             }
 
             string fullPageFilePath = CalculateFullThemeFilePath(context, themeFilePath);
-            string fullThemePL = CalculateFullThemePath(context);
+            string fullThemePath = CalculateFullThemePath(context);
 
             string filename = Path.GetFileName(themeFilePath);
 
@@ -28,7 +28,7 @@ namespace MvcEx.Theming
             // reached is the theme the path points into.
             DirectoryInfo currentDirectory = new DirectoryInfo(fullPageFilePath);
             DirectoryInfo parentDirectory = new DirectoryInfo(fullPageFilePath);
-            DirectoryInfo themeDirectory = new DirectoryInfo(fullThemePL);
+            DirectoryInfo themeDirectory = new DirectoryInfo(fullThemePath);
             while (parentDirectory.Parent != null && parentDirectory.Parent.FullName != themeDirectory.FullName)
             {
                 parentDirectory = parentDirectory.Parent;
@@ -41,13 +41,13 @@ namespace MvcEx.Theming
             }
             // The remainder is the subpath inside that theme, for example "themes\default\shop"
             // gives "shop"; both separators are trimmed, so it never stays rooted.
-            string moduleName = currentDirectory.FullName.Replace(parentDirectory.FullName, "");
-            moduleName = moduleName.Trim('\\', '/');
+            string themeSubPath = currentDirectory.FullName.Replace(parentDirectory.FullName, "");
+            themeSubPath = themeSubPath.Trim('\\', '/');
 
-            string searchpath = Path.Combine(moduleName, filename);
+            string searchpath = Path.Combine(themeSubPath, filename);
 
             // The same subpath and file name are then looked for under the active theme.
-            string themePath = Path.Combine(fullThemePL, currentTheme);
+            string themePath = Path.Combine(fullThemePath, currentTheme);
             string fullSearchPath = Path.Combine(themePath, searchpath);
 
             if (File.Exists(fullSearchPath))
@@ -92,11 +92,9 @@ namespace MvcEx.Theming
             return context.Server.MapPath(Path.Combine("~/", Configuration.MvcExConstants.THEME_DIRECTORY));
         }
 
-        private static string CalculateFullThemeFilePath(HttpContextBase context, string masterPath)
+        private static string CalculateFullThemeFilePath(HttpContextBase context, string themeFilePath)
         {
-            string calculatedLocation = context.Server.MapPath(Path.GetDirectoryName(masterPath));
-
-            return calculatedLocation;
+            return context.Server.MapPath(Path.GetDirectoryName(themeFilePath));
         }
     }
 }
