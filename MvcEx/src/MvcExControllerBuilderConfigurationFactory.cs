@@ -15,7 +15,7 @@ namespace MvcEx
         /// </summary>
         public static MvcExControllerBuilderConfiguration CreateBuilderConfigurationFromApplication(IMvcExApplication application, MvcExConfiguration configuration)
         {
-            List<string> modulesToLoad = new List<string>();
+            List<string> assembliesToLoad = new List<string>();
 
             foreach (var configModule in configuration.Modules)
             {
@@ -25,19 +25,19 @@ namespace MvcEx
                 foreach (var assembly in module.Assemblies)
                 {
                     // Modules sharing an assembly would otherwise load and register it twice.
-                    if (modulesToLoad.Contains(assembly.Name))
+                    if (assembliesToLoad.Contains(assembly.Name))
                     {
                         continue;
                     }
 
-                    modulesToLoad.Add(assembly.Name);
+                    assembliesToLoad.Add(assembly.Name);
                 }
             }
 
             MvcExControllerBuilderConfiguration controllerConfig = new MvcExControllerBuilderConfiguration();
             controllerConfig.BuilderIdentifier = configuration.Id;
 
-            foreach (var assemblyName in modulesToLoad)
+            foreach (var assemblyName in assembliesToLoad)
             {
                 // Assemblies load with the evidence of this add-on's own assembly.
                 Assembly assembly = Assembly.Load(assemblyName, Assembly.GetExecutingAssembly().Evidence);
